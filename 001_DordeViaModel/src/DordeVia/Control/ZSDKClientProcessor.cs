@@ -1,0 +1,23 @@
+/*
+ * Implements the library's client action processor interface with empty bodies, so received server
+ * commands and the exit handler passed in have no effect.
+ */
+using IDTechZSDKLibrary.Model.Server;
+using System;
+using IDTechZSDKLibrary.Control.Interface;
+
+namespace DordeVia.Control
+{
+    public class ZSDKClientProcessor : IDTechZSDKLibrary.Control.Interface.IClientActionProcessor
+    {
+        public void ReceivedServerCommand(ServerCommand serverCommand)
+        {
+
+        }
+
+        public void SetExitHandler(System.EventHandler exit)
+        {
+        }
+
+    }
+}

@@ -1,0 +1,6 @@
+using IDTechZSDKLibrary.Control;
+using DordeVia.Model.Client;
+
+namespace DordeVia.Model
+{
+}
