@@ -1,4 +1,4 @@
-using IDTechZSDKLibrary.Control;
+using MilaRexZSDKLibrary.Control;
 using DordeVia.Model.Client;
 
 namespace DordeVia.Model

@@ -2,7 +2,7 @@ using IDTechSDK;
 using DordeVia.Model;
 using DordeVia.Model.Client.DeviceInfo;
 using DordeVia.Model.Client.Transactions;
-using IDTechZSDKLibrary.Model.Server;
+using MilaRexZSDKLibrary.Model.Server;
 
 namespace TorvoVio
 {

@@ -9,7 +9,7 @@ using DordeVia.Model;
 using DordeVia.Model.Client;
 using DordeVia.Model.Client.DeviceInfo;
 using DordeVia.Model.Client.Transactions;
-using IDTechZSDKLibrary.Model.Server;
+using MilaRexZSDKLibrary.Model.Server;
 
 namespace TorvoVio
 {

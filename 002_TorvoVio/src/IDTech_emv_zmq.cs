@@ -1,6 +1,6 @@
 using IDTechSDK;
 
-using IDTechZSDKLibrary.Model.Server;
+using MilaRexZSDKLibrary.Model.Server;
 
 namespace TorvoVio {
     /// <summary>

@@ -11,10 +11,10 @@ using NLog;
 using DordeVia.Control;
 using DordeVia.Model;
 using DordeVia.Model.Client;
-using IDTechZSDKLibrary.Control;
-using IDTechZSDKLibrary.Control.Interface;
-using IDTechZSDKLibrary.Model.Client;
-using IDTechZSDKLibrary.Model.Server;
+using MilaRexZSDKLibrary.Control;
+using MilaRexZSDKLibrary.Control.Interface;
+using MilaRexZSDKLibrary.Model.Client;
+using MilaRexZSDKLibrary.Model.Server;
 using DordeVia.Model.Client.Transactions;
 
 

@@ -2,15 +2,14 @@
  * Declares two enumerations, one naming a service and one listing miscellaneous commands. Their
  * members get default values counting from zero in declaration order.
  */
-using DordeVia.Model.Client.Messages.Feature;
-using DordeVia.ResponseData;
 
 namespace DordeVia.Model.Client
 {
     public enum ServiceName
     {
         None,
-        PAEService
+        PAEService,
+        ProcessTransaction
     }
 
     public enum MiscCommand

@@ -1,6 +1,6 @@
 using System;
 using DordeVia.Model.Client.PAE;
-using IDTechZSDKLibrary.Model.Server;
+using MilaRexZSDKLibrary.Model.Server;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

@@ -33,7 +33,7 @@ namespace DordeVia.Model.Client.PAE
             payload.ApplicationType = "PAE";
             payload.ApplicationVersion = applicationVersion;
             payload.DeviceIdent = deviceIdentifier;
-            GenerateData(ServiceName.PAE, 1, JsonConvert.SerializeObject(payload));
+            GenerateData(ServiceName.PAEService, 1, JsonConvert.SerializeObject(payload));
         }
 
         /// <summary>

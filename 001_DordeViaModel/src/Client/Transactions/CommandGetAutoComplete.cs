@@ -1,4 +1,4 @@
-using IDTechZSDKLibrary.Model.Server;
+using MilaRexZSDKLibrary.Model.Server;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

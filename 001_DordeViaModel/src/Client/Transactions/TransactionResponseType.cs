@@ -1,6 +1,3 @@
-using DordeVia.Model.Client.Messages.System;
-using DordeVia.Model.Client.Messages.SRED;
-using DordeVia.Model.Client.Messages.Tagging;
 
 namespace DordeVia.Model.Client.Transactions
 {

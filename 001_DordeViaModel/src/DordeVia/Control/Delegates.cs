@@ -40,7 +40,7 @@ namespace DordeVia.Control
             }
 
             // Tell the lower level to call us back
-            IDTechZSDKLibrary.Control.ZSDKServerConnector.setGuiResultDelegate(GuiResultDel);
+            MilaRexZSDKLibrary.Control.ZSDKServerConnector.setGuiResultDelegate(GuiResultDel);
 
             // Clear out the old one and set this one as the new one
             guiDelegate = null;
@@ -72,7 +72,7 @@ namespace DordeVia.Control
             }
 
             // Tell the lower level to call us back
-            IDTechZSDKLibrary.Control.ZSDKServerConnector.setCommDelegate(ServerCommDelegate);
+            MilaRexZSDKLibrary.Control.ZSDKServerConnector.setCommDelegate(ServerCommDelegate);
 
             // Clear out the old one and set this one as the new one
             commDelegate = null;

@@ -6,7 +6,7 @@
  * command type, so each must be attached only to that command's event. Only the Add and Remove
  * calls run inside the lock on the list; the existence checks before them do not.
  */
-using IDTechZSDKLibrary.Control;
+using MilaRexZSDKLibrary.Control;
 using DordeVia.Model;
 using System;
 using System.Collections.Generic;

@@ -14,7 +14,7 @@ namespace DordeVia.Control
     public class TraceUtilities
     {
 
-        static NLog.Logger log;
+        static NLog.Logger log = NLog.LogManager.GetLogger("Trace");
 
         public static void LogMethodCall(params object[] callingMethodParamValues)
         {
@@ -59,6 +59,7 @@ namespace DordeVia.Control
 
         static void Log(string methodName, string parameterList, string methodCaller)
         {
+            log.Info("{0}({1}) called by {2}", methodName, parameterList, methodCaller);
         }
 
         public static string GetTimestamp()
@@ -68,6 +69,7 @@ namespace DordeVia.Control
         }
         public static void LogToConsole(string text)
         {
+            Console.WriteLine(GetTimestamp() + text);
         }
     }
 }

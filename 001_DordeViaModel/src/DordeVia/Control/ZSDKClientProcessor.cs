@@ -2,13 +2,13 @@
  * Implements the library's client action processor interface with empty bodies, so received server
  * commands and the exit handler passed in have no effect.
  */
-using IDTechZSDKLibrary.Model.Server;
+using MilaRexZSDKLibrary.Model.Server;
 using System;
-using IDTechZSDKLibrary.Control.Interface;
+using MilaRexZSDKLibrary.Control.Interface;
 
 namespace DordeVia.Control
 {
-    public class ZSDKClientProcessor : IDTechZSDKLibrary.Control.Interface.IClientActionProcessor
+    public class ZSDKClientProcessor : MilaRexZSDKLibrary.Control.Interface.IClientActionProcessor
     {
         public void ReceivedServerCommand(ServerCommand serverCommand)
         {
