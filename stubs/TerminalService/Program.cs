@@ -24,7 +24,10 @@ namespace TerminalService
         {
             bool ws = Array.IndexOf(args, "--ws") >= 0;
             int port = ws ? 42502 : 42501;
+            // A bundled program finds its files beside itself, not in the base directory.
             string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "readers.json");
+            if (!File.Exists(file))
+                file = Path.Combine(Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), "readers.json");
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--port" && i + 1 < args.Length)
