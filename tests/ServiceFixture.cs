@@ -34,8 +34,8 @@ namespace Tests
 
             var dir = Path.GetDirectoryName(new Uri(typeof(ServiceFixture).Assembly.CodeBase).LocalPath);
             var exe = Path.GetFullPath(Path.Combine(dir, "..", "..", "..", "..", "stubs", "TerminalService", "bin", Path.GetFileName(Path.GetDirectoryName(dir)), "net48", "TerminalService.exe"));
-            Service = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --port " + port) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true });
-            File.WriteAllText("/tmp/debug0.txt", exe + "\n" + Service.StandardOutput.ReadLine() + Service.StandardError.ReadToEnd());
+            Service = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --port " + port) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+            Service.StandardOutput.ReadLine();
 
             var config = Path.Combine(Path.GetTempPath(), "ZmqConfig-" + port + ".json");
             File.WriteAllText(config, "{ \"EnableZMQ\": true, \"UseZmqServer\": true, \"ZmqServerPath\": \"localhost:" + port + "\" }");
@@ -46,7 +46,6 @@ namespace Tests
             IDT_Device.MessageCallback = m => { lock (Messages) Messages.Add(m); };
             IDT_Device.DataCallback = (comm, command, status, data) => { lock (Frames) Frames.Add(new[] { command, status }.Concat(data).ToArray()); };
             VeltaZo.InitController();
-            File.WriteAllText("/tmp/debug.txt", "DEBUG " + port + " " + (VeltaZo.Devices == null ? "null" : VeltaZo.Devices.Count.ToString()) + " " + string.Join(";", Messages) + " exited=" + Service.HasExited);
         }
 
         public PeripheralDevice Reader(string id)
