@@ -1,7 +1,8 @@
 /*
  * Stand-in for the terminal service (not the real one): listens on loopback, by ZeroMQ on port
  * 42501 or, with --ws, by websocket on 42502 (--port N overrides), answers each JSON request, and
- * reads "plug ID" and "unplug ID" lines on standard input.
+ * reads "plug ID" and "unplug ID" lines on standard input (from hotplug.txt when started with no
+ * readers file and no port, as the controller starts it).
  *
  * Usage: TerminalService.exe [readers.json] [--ws] [--port N]
  */
@@ -10,6 +11,7 @@ using NetMQ.Sockets;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
@@ -43,8 +45,10 @@ namespace TerminalService
                 new Thread(() => ServeZmq(service, port)) { IsBackground = true }.Start();
             Console.WriteLine("Terminal service stand-in listening on " + (ws ? "ws" : "tcp") + "://127.0.0.1:" + port);
 
-            string line;
-            while ((line = Console.ReadLine()) != null)
+            // Started as the controller starts it, with no file and no port, it shares the host's
+            // console, so it takes its plug and unplug lines from hotplug.txt beside its readers.
+            var input = args.Length > (ws ? 1 : 0) ? ConsoleLines() : HotPlugFile(Path.Combine(Path.GetDirectoryName(file), "hotplug.txt"));
+            foreach (var line in input)
             {
                 var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length == 2 && words[0] == "plug")
@@ -57,6 +61,28 @@ namespace TerminalService
             // With no more input it serves until it is ended.
             Thread.Sleep(Timeout.Infinite);
             return 0;
+        }
+
+        private static IEnumerable<string> ConsoleLines()
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null)
+                yield return line;
+        }
+
+        /// <summary>
+        /// Emptied at the start; the lines appended to it later are read as they come.
+        /// </summary>
+        private static IEnumerable<string> HotPlugFile(string path)
+        {
+            File.WriteAllText(path, "");
+            Console.WriteLine("Hot plug lines are read from " + path);
+            for (int done = 0; ; Thread.Sleep(200))
+            {
+                var lines = File.ReadAllLines(path);
+                for (; done < lines.Length; done++)
+                    yield return lines[done];
+            }
         }
 
         private static void ServeZmq(Service service, int port)

@@ -75,7 +75,7 @@ namespace TerminalService
         {
             var name = (string)request["Command"];
             var data = request["Content"]?["Data"];
-            if (data?["ServiceName"] != null)
+            if ((data as JObject)?["ServiceName"] != null)
                 return CallService(data, ref payload);
 
             lock (_state)

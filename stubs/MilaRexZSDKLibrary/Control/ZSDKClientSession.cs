@@ -46,6 +46,14 @@ namespace MilaRexZSDKLibrary.Control
             return _logger;
         }
 
+        /// <summary>
+        /// Sends a command to the service on the session's connection.
+        /// </summary>
+        public void Send(ClientCommand command)
+        {
+            _connector.Send(command);
+        }
+
         public void ConnectServer(string host, int port, bool useWebsockets, List<ClientCommand> commands, Action<bool> availability)
         {
             _logger.Info("Connecting to ZSDK server " + host + ":" + port + (useWebsockets ? " (websocket)" : ""));
