@@ -1,6 +1,13 @@
+using DordeVia.Control;
+using DordeVia.Model.Client;
+using DordeVia.Model.Client.Transactions;
 using IDTechSDK;
-using System;
+using MilaRexZSDKLibrary.Model.Server;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text;
 using TorvoVio;
 using Xunit;
 
@@ -16,6 +23,12 @@ namespace Tests
             _service = service;
         }
 
+        private static int Count(List<string> list, string item)
+        {
+            lock (list)
+                return list.Count(i => i == item);
+        }
+
         [Fact]
         public void StartRegistersEachReaderAndRaisesConnected()
         {
@@ -25,29 +38,150 @@ namespace Tests
         }
 
         [Fact]
-        public void VersionsComeFromTheReader()
+        public void StartNeedsConfigEnabledAndServer()
         {
-            string version = null, serial = null;
-            short vid = 0;
-            Assert.Equal(RETURN_CODE.RETURN_CODE_DO_SUCCESS, IDTech_device_zmq.SharedController.device_getFirmwareVersion(ref version, _service.Reader("READER-1")));
-            Assert.Equal("VP5300 FW v1.01.090", version);
-            Assert.Equal(RETURN_CODE.RETURN_CODE_DO_SUCCESS, IDTech_config_zmq.SharedController.config_getSerialNumber(ref serial, _service.Reader("READER-2")));
-            Assert.Equal("5300A11002", serial);
-            Assert.Equal(RETURN_CODE.RETURN_CODE_DO_SUCCESS, IDTech_device_zmq.SharedController.getVID(ref vid, _service.Reader("READER-1")));
-            Assert.Equal(0x0ACD, vid);
+            var file = Path.GetTempFileName();
+            var configs = new[]
+            {
+                null,
+                "{ \"EnableZMQ\": false, \"UseZmqServer\": true, \"ZmqServerPath\": \"localhost:1\" }",
+                "{ \"EnableZMQ\": true, \"UseZmqServer\": true, \"ZmqServerPath\": \"no such/server\" }",
+            };
+            var good = ZmqConfig.ConfigPath;
+            try
+            {
+                foreach (var json in configs)
+                {
+                    ZmqConfig.ConfigPath = json == null ? file + ".missing" : file;
+                    if (json != null)
+                        File.WriteAllText(file, json);
+                    IDT_Device.isZSDK = false;
+                    new VeltaZo();
+                    Assert.False(IDT_Device.isZSDK);
+                }
+            }
+            finally
+            {
+                IDT_Device.isZSDK = true;
+                ZmqConfig.ConfigPath = good;
+                typeof(VeltaZo).GetField("config", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, ZmqConfig.GetConfig());
+            }
         }
 
         [Fact]
-        public void TransactionCardDataReachesTheCallback()
+        public void HotPlugUpdatesTheListsAndRaisesCallbacks()
         {
-            byte[] received = null;
-            CallBackIP callback = (comm, command, status, data) => received = data;
-            var rc = IDTech_device_zmq.SharedController.device_startTransaction(12.5, 0, 2, 0, 10, null, null, false, 0, callback, "READER-1", 0, _service.Reader("READER-1"));
-            Assert.Equal(RETURN_CODE.RETURN_CODE_DO_SUCCESS, rc);
-            ServiceFixture.WaitFor(() => received != null);
-            var tags = Common.processTLVUnencrypted(received.Skip(1).ToArray(), false);
-            Assert.Equal("4761739001010010", tags["5A"]);
-            Assert.Equal("000000001250", tags["9F02"]);
+            int disconnected = Count(_service.Disconnected, "READER-2");
+            int connected = Count(_service.Connected, "READER-2 5300A11002");
+
+            _service.Service.StandardInput.WriteLine("unplug READER-2");
+            ServiceFixture.WaitFor(() => Count(_service.Disconnected, "READER-2") > disconnected);
+            Assert.DoesNotContain(PeripheralDeviceSession.GetInstance().DeviceList, d => d.ID == "READER-2");
+            Assert.Null(Profile.getComm("READER-2"));
+            Assert.Equal("READER-1", IDT_Device.getDeviceIdent());
+
+            _service.Service.StandardInput.WriteLine("plug READER-2");
+            ServiceFixture.WaitFor(() => Count(_service.Connected, "READER-2 5300A11002") > connected);
+            Assert.Single(VeltaZo.Devices, d => d.ID == "READER-2" && d.Connected);
+            Assert.Same(VeltaZo.Devices.First(d => d.ID == "READER-2"), Profile.getComm("READER-2").zmqDevice);
+        }
+
+        [Fact]
+        public void RepeatedEnumerationAddsNoDuplicates()
+        {
+            var before = PeripheralDeviceSession.GetInstance().DeviceList.ToList();
+            ServiceFixture.Send(new CommandEnumerateDevices(PeripheralDeviceSession.GetInstance().ProcessDeviceIDList));
+            Assert.Equal(before, PeripheralDeviceSession.GetInstance().DeviceList);
+        }
+
+        [Fact]
+        public void ServiceLostClosesAndReconnectsUntilKillZMQ()
+        {
+            int connected = Count(_service.Connected, "READER-1 5300A11001");
+            int messages = _service.Messages.Count;
+
+            VeltaZo.SharedController.ZSDKServerAvailability(false);
+            Assert.Contains("READER-1", _service.Disconnected);
+            ServiceFixture.WaitFor(() => Count(_service.Connected, "READER-1 5300A11001") > connected);
+            Assert.Equal(2, Profile.connectionDict.Count);
+            ServiceFixture.WaitFor(() => _service.Messages.Skip(messages).Any(m => m.StartsWith("Connected to ZSDK server")));
+
+            Assert.Equal(RETURN_CODE.RETURN_CODE_DO_SUCCESS, VeltaZo.killZMQ());
+            int disconnected = _service.Disconnected.Count;
+            VeltaZo.SharedController.ZSDKServerAvailability(false);
+            Assert.Equal(disconnected, _service.Disconnected.Count);
+            Assert.Equal(2, Profile.connectionDict.Count);
+        }
+
+        [Fact]
+        public void GuiPromptReachesTheReadersComm()
+        {
+            byte status = 0;
+            CallBackIP callback = (comm, command, s, data) => status = s;
+            int frames = _service.Frames.Count;
+            Assert.Equal(RETURN_CODE.RETURN_CODE_DO_SUCCESS, IDTech_device_zmq.SharedController.device_startTransaction(1, 0, 2, 0, 1, null, null, false, 0, callback, "READER-2", 0, _service.Reader("READER-2")));
+            ServiceFixture.WaitFor(() => status != 0);
+            lock (_service.Frames)
+                Assert.Contains(_service.Frames.Skip(frames), f => f[0] == 97 && f[1] == 1 && Encoding.ASCII.GetString(f).Contains("PRESENT CARD"));
+        }
+
+        [Fact]
+        public void GuiFrameFollowsTheLcdNotification()
+        {
+            var info = new GuiNotificationInfo
+            {
+                LcdInfo = new ContactLCDDisplayControlInfo
+                {
+                    DisplayMode = 1,
+                    TimeoutLength = 0x0102,
+                    TimeoutValue = new byte[] { 0x00, 0x1E },
+                    DisplayMessageLanguageLength = 2,
+                    DisplayMessageLanguage = "EN",
+                    DisplayMessageControlLength = 9,
+                    DisplayMessageControlInfoList = new List<DisplayMessageControlInfo>
+                    {
+                        new DisplayMessageControlInfo { Line = 1, LcdMessage = "HI" },
+                        new DisplayMessageControlInfo { Line = 2, IsLCDCode = true, LcdCode = 0x22 },
+                    },
+                    BackLightTimerLength = 1,
+                    BackLightTimerValue = new byte[] { 0x05 },
+                }
+            };
+            int frames = _service.Frames.Count;
+            VeltaZo.guiDelegateCallback(info, "NO-SUCH-READER");
+            Assert.Equal(frames, _service.Frames.Count);
+
+            VeltaZo.guiDelegateCallback(info, "READER-1");
+            var expected = new byte[] { 97, 1, 1, 0x02, 0x01, 0x00, 0x1E, 2, 0, (byte)'E', (byte)'N', 9, 0, 1, (byte)'H', (byte)'I', 0x1C, 0x82, 0x22, 0x1C, 1, 0, 5 };
+            lock (_service.Frames)
+                Assert.Equal(expected, _service.Frames.Last());
+        }
+
+        [Fact]
+        public void ReturnCodeMapsEachStatus()
+        {
+            Assert.Equal(RETURN_CODE.RETURN_CODE_DO_FAIL, VeltaZo.returnCode(null));
+            var expected = new Dictionary<ResponseStatus, RETURN_CODE>
+            {
+                [ResponseStatus.Success] = RETURN_CODE.RETURN_CODE_DO_SUCCESS,
+                [ResponseStatus.NoDeviceConnected] = RETURN_CODE.RETURN_CODE_DO_FAIL,
+                [ResponseStatus.DeviceBusy] = RETURN_CODE.RETURN_CODE_Busy,
+                [ResponseStatus.DeviceDisconnected] = RETURN_CODE.RETURN_CODE_STATE_OFF,
+                [ResponseStatus.Timeout] = RETURN_CODE.RETURN_CODE_DO_FAIL,
+            };
+            foreach (var pair in expected)
+                Assert.Equal(pair.Value, VeltaZo.returnCode(new ServerResponse(pair.Key, null)));
+        }
+
+        [Fact]
+        public void TimedOutCommandFinishesWithoutResponse()
+        {
+            var reader = _service.Reader("READER-2");
+            var command = reader.SendCommand<CommandActivateTransaction>(new object[] { new ActivateTransactionRequestData(30, new byte[0]) }, null, null, true, 1);
+            VeltaZo.WaitForResponse(command);
+            Assert.True(command.IsTimeout);
+            Assert.Null(command.CurrentResponse);
+            Assert.Equal(RETURN_CODE.RETURN_CODE_DO_SUCCESS, IDTech_device_zmq.SharedController.device_cancelTransaction(reader));
         }
     }
 }

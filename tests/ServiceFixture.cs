@@ -1,5 +1,8 @@
 using DordeVia.Model;
 using IDTechSDK;
+using MilaRexZSDKLibrary.Control;
+using MilaRexZSDKLibrary.Model.Client;
+using MilaRexZSDKLibrary.Model.Server;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -51,6 +54,26 @@ namespace Tests
         public PeripheralDevice Reader(string id)
         {
             return VeltaZo.Devices.First(d => d.ID == id);
+        }
+
+        /// <summary>
+        /// Sends T to the reader and waits until it has finished.
+        /// </summary>
+        public static T Send<T>(PeripheralDevice reader, params object[] args) where T : ClientCommandTargeted
+        {
+            var command = reader.SendCommand<T>(args);
+            VeltaZo.WaitForResponse(command);
+            return command;
+        }
+
+        /// <summary>
+        /// Sends a command to the service itself and waits until it has finished.
+        /// </summary>
+        public static T Send<T>(T command) where T : ClientCommand
+        {
+            ZSDKClientSession.GetInstance().Send(command);
+            VeltaZo.WaitForResponse(command);
+            return command;
         }
 
         public static void WaitFor(Func<bool> condition)

@@ -4,6 +4,8 @@ using MilaRexZSDKLibrary.Control;
 using MilaRexZSDKLibrary.Model.Server;
 using System;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 
 namespace DordeVia.Model
@@ -73,7 +75,17 @@ namespace DordeVia.Model
                     values[i] = parameters[i].HasDefaultValue ? parameters[i].DefaultValue : null;
             }
 
-            var command = (T)ctor.Invoke(values);
+            T command;
+            try
+            {
+                command = (T)ctor.Invoke(values);
+            }
+            catch (TargetInvocationException e)
+            {
+                // The command's own exception, as if it had been built directly.
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
+            }
             if (timeout > 0)
             {
                 command.Timeout = new TimeSpan(0, 0, timeout);
