@@ -5,6 +5,7 @@
 using NetMQ;
 using NetMQ.Sockets;
 using System;
+using System.Threading;
 
 namespace MilaRexZSDKLibrary.Control
 {
@@ -58,6 +59,7 @@ namespace MilaRexZSDKLibrary.Control
         private readonly string _url;
         private readonly Action<string> _received;
         private WebSocketSharp.WebSocket _socket;
+        private bool _opened;
         private readonly object _lock = new object();
 
         public WebSocketTransport(string host, int port, Action<string> received)
@@ -70,17 +72,21 @@ namespace MilaRexZSDKLibrary.Control
         {
             lock (_lock)
             {
-                // Connects on first use and again after the service went away.
-                if (_socket == null || _socket.ReadyState != WebSocketSharp.WebSocketState.Open)
+                // Connects on first use, for a few seconds while a service just started comes
+                // up, and again after the service went away.
+                for (int attempt = 0; attempt < (_opened ? 1 : 20) && (_socket == null || _socket.ReadyState != WebSocketSharp.WebSocketState.Open); attempt++)
                 {
+                    if (attempt > 0)
+                        Thread.Sleep(250);
                     _socket?.Close();
                     _socket = new WebSocketSharp.WebSocket(_url);
                     _socket.Log.Output = (d, f) => { };
                     _socket.OnMessage += (s, e) => _received(e.Data);
                     _socket.Connect();
-                    if (_socket.ReadyState != WebSocketSharp.WebSocketState.Open)
-                        return;
                 }
+                if (_socket.ReadyState != WebSocketSharp.WebSocketState.Open)
+                    return;
+                _opened = true;
                 _socket.Send(message);
             }
         }

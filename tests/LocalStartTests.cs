@@ -1,0 +1,66 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The example program with ZmqServerPath naming the stand-in program, which the controller
+    /// starts itself, here over a websocket.
+    /// </summary>
+    public class LocalStartTests
+    {
+        private static string Built(string project, string file)
+        {
+            var dir = Path.GetDirectoryName(new Uri(typeof(LocalStartTests).Assembly.CodeBase).LocalPath);
+            return Path.GetFullPath(Path.Combine(dir, "..", "..", "..", "..", project, "bin", Path.GetFileName(Path.GetDirectoryName(dir)), "net48", file));
+        }
+
+        [Fact]
+        public void ControllerStartsTheProgramsAndKillZMQEndsTheService()
+        {
+            var config = Path.Combine(Path.GetTempPath(), "ZmqConfig-local.json");
+            File.WriteAllText(config, JsonConvert.SerializeObject(new
+            {
+                EnableZMQ = true,
+                UseZmqServer = true,
+                ZmqServerAddress = "localhost",
+                ZmqServerPath = Built("stubs/TerminalService", "TerminalService"),
+                UseWebsockets = true,
+                UsePaeServer = true,
+                PaeServerPath = Built("stubs/PaeService", "PaeService"),
+            }));
+            var example = Process.Start(new ProcessStartInfo("mono", "\"" + Built("example", "Example.exe") + "\" \"" + config + "\"") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+            try
+            {
+                var output = new List<string>();
+                string line;
+                while ((line = example.StandardOutput.ReadLine()) != null && !line.StartsWith("InitController"))
+                    output.Add(line);
+                Assert.Contains("Terminal service stand-in listening on ws://127.0.0.1:42502", output);
+                Assert.Contains("connected: READER-2 5300A11002", output);
+                Assert.Single(Process.GetProcessesByName("TerminalService"));
+                Assert.NotEmpty(Process.GetProcessesByName("PaeService"));
+
+                example.StandardInput.WriteLine("config_getSerialNumber READER-1");
+                Assert.Equal("RETURN_CODE_DO_SUCCESS", example.StandardOutput.ReadLine());
+                Assert.Equal("sNumber = 5300A11001", example.StandardOutput.ReadLine());
+
+                example.StandardInput.WriteLine("quit");
+                Assert.True(example.WaitForExit(10000));
+                ServiceFixture.WaitFor(() => Process.GetProcessesByName("TerminalService").Length == 0);
+            }
+            finally
+            {
+                if (!example.HasExited)
+                    example.Kill();
+                foreach (var process in Process.GetProcessesByName("TerminalService").Concat(Process.GetProcessesByName("PaeService")))
+                    process.Kill();
+            }
+        }
+    }
+}
