@@ -2,6 +2,7 @@
  * Example host program: does the host SDK's part. It loads the settings, starts the controller,
  * prints what the host callbacks receive and runs the reader operations typed on standard input.
  */
+using DordeVia.Control;
 using DordeVia.Model;
 using DordeVia.Model.Client;
 using IDTechSDK;
@@ -10,6 +11,7 @@ using MilaRexZSDKLibrary.Model.Client;
 using MilaRexZSDKLibrary.Model.Server;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using NLog;
 using System;
 using System.Linq;
 using System.Reflection;
@@ -32,6 +34,8 @@ namespace Example
             {
                 ZmqConfig.ConfigPath = args[0];
             }
+            // Each operation's call is traced on the console.
+            LogManager.Setup().LoadConfiguration(c => c.ForLogger("Trace").WriteToConsole("trace: ${message}"));
             IDT_Device.ConnectedCallback = (type, serial, ident) => Console.WriteLine("connected: " + ident + " " + serial);
             IDT_Device.DisconnectedCallback = (type, serial, ident) => Console.WriteLine("disconnected: " + ident);
             IDT_Device.MessageCallback = message => Console.WriteLine("message: " + message);
@@ -95,6 +99,7 @@ namespace Example
         /// </summary>
         private static void Call(MethodInfo method, string[] words)
         {
+            TraceUtilities.LogMethodCall(method.Name, string.Join(" ", words));
             var parameters = method.GetParameters();
             var inputs = parameters.Where(p => !p.ParameterType.IsByRef && p.Name != "zmq" && p.ParameterType != typeof(CallBackIP)).ToList();
             if (words.Length < inputs.Count(p => !p.HasDefaultValue) || words.Length > inputs.Count + 1)

@@ -47,6 +47,7 @@ namespace Tests
                 Assert.NotEmpty(Process.GetProcessesByName("PaeService"));
 
                 example.StandardInput.WriteLine("config_getSerialNumber READER-1");
+                Assert.Equal("trace: Call(method=config_getSerialNumber, words=READER-1) called by Program.Run()", example.StandardOutput.ReadLine());
                 Assert.Equal("RETURN_CODE_DO_SUCCESS", example.StandardOutput.ReadLine());
                 Assert.Equal("sNumber = 5300A11001", example.StandardOutput.ReadLine());
 
