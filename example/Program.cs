@@ -153,10 +153,28 @@ namespace Example
                 Console.WriteLine(response.Status + " " + JsonConvert.SerializeObject(response.Payload));
             };
             bool targeted = typeof(ClientCommandTargeted).IsAssignableFrom(type);
-            var ctor = type.GetConstructors().OrderBy(c => c.GetParameters().Length)
-                .Last(c => !targeted || c.GetParameters().Length > json.Count && c.GetParameters()[0].ParameterType == typeof(Func<string>));
-            var parameters = ctor.GetParameters();
-            var args = parameters.Skip(targeted ? 1 : 0).Take(json.Count).Select((p, i) => json[i].ToObject(p.ParameterType)).ToArray();
+            ParameterInfo[] parameters = null;
+            object[] args = null;
+            // The first constructor, longest first, whose parameters after the target take the
+            // JSON values.
+            foreach (var ctor in type.GetConstructors().OrderByDescending(c => c.GetParameters().Length))
+            {
+                parameters = ctor.GetParameters();
+                if (targeted && (parameters.Length <= json.Count || parameters[0].ParameterType != typeof(Func<string>)))
+                    continue;
+                try
+                {
+                    args = parameters.Skip(targeted ? 1 : 0).Take(json.Count).Select((p, i) => json[i].ToObject(p.ParameterType)).ToArray();
+                    break;
+                }
+                catch (Exception e) when (e is JsonException || e is ArgumentException || e is FormatException || e is InvalidCastException)
+                {
+                }
+            }
+            if (args == null || args.Length < json.Count)
+            {
+                throw new ArgumentException("no constructor of " + name + " takes " + json.ToString(Formatting.None));
+            }
 
             ClientCommand command;
             if (targeted)
@@ -167,7 +185,7 @@ namespace Example
             else
             {
                 var values = parameters.Select((p, i) => i < args.Length ? args[i] : p.ParameterType == typeof(EventHandler) ? received : p.HasDefaultValue ? p.DefaultValue : null).ToArray();
-                command = (ClientCommand)ctor.Invoke(values);
+                command = (ClientCommand)type.GetConstructor(parameters.Select(p => p.ParameterType).ToArray()).Invoke(values);
                 ZSDKClientSession.GetInstance().Send(command);
             }
             while (!command.TaskFinished)

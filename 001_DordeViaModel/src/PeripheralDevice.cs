@@ -58,7 +58,8 @@ namespace DordeVia.Model
         {
             args = args ?? new object[0];
             var ctor = typeof(T).GetConstructors()
-                .Where(c => c.GetParameters().Length > args.Length && c.GetParameters()[0].ParameterType == typeof(Func<string>))
+                .Where(c => c.GetParameters().Length > args.Length && c.GetParameters()[0].ParameterType == typeof(Func<string>)
+                    && args.Select((a, i) => a == null || c.GetParameters()[i + 1].ParameterType.IsInstanceOfType(a)).All(fits => fits))
                 .OrderBy(c => c.GetParameters().Length)
                 .First();
             var parameters = ctor.GetParameters();
