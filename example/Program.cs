@@ -150,7 +150,7 @@ namespace Example
             EventHandler received = (s, e) =>
             {
                 var response = ((ClientCommand)s).CurrentResponse;
-                Console.WriteLine(response.Status + " " + JsonConvert.SerializeObject(response.Payload));
+                Console.WriteLine(response.Status + " " + (response.Payload is ServerReponseDataString ? response.Payload.ToString() : JsonConvert.SerializeObject(response.Payload)));
             };
             bool targeted = typeof(ClientCommandTargeted).IsAssignableFrom(type);
             ParameterInfo[] parameters = null;

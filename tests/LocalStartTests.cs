@@ -46,10 +46,19 @@ namespace Tests
                 Assert.Single(Process.GetProcessesByName("TerminalService"));
                 Assert.NotEmpty(Process.GetProcessesByName("PaeService"));
 
+                // The PAE program shares the console: its line may come at any time.
+                string Next()
+                {
+                    string next;
+                    while ((next = example.StandardOutput.ReadLine()) == "PAE program stand-in running")
+                    {
+                    }
+                    return next;
+                }
                 example.StandardInput.WriteLine("config_getSerialNumber READER-1");
-                Assert.Equal("trace: Call(method=config_getSerialNumber, words=READER-1) called by Program.Run()", example.StandardOutput.ReadLine());
-                Assert.Equal("RETURN_CODE_DO_SUCCESS", example.StandardOutput.ReadLine());
-                Assert.Equal("sNumber = 5300A11001", example.StandardOutput.ReadLine());
+                Assert.Equal("trace: Call(method=config_getSerialNumber, words=READER-1) called by Program.Run()", Next());
+                Assert.Equal("RETURN_CODE_DO_SUCCESS", Next());
+                Assert.Equal("sNumber = 5300A11001", Next());
 
                 example.StandardInput.WriteLine("quit");
                 Assert.True(example.WaitForExit(10000));

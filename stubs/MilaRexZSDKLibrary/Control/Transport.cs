@@ -37,7 +37,8 @@ namespace MilaRexZSDKLibrary.Control
             };
             _socket.Connect("tcp://" + host + ":" + port);
             _poller = new NetMQPoller { _socket, _outbox };
-            _poller.RunAsync();
+            // A background thread, so that the program can end while it is connected.
+            _poller.RunAsync("ZmqTransport", true);
         }
 
         public void Send(string message)
