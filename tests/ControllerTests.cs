@@ -2,12 +2,17 @@ using DordeVia.Control;
 using DordeVia.Model.Client;
 using DordeVia.Model.Client.Transactions;
 using IDTechSDK;
+using MilaRexZSDKLibrary.Control;
 using MilaRexZSDKLibrary.Model.Server;
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using TorvoVio;
 using Xunit;
 
@@ -87,11 +92,39 @@ namespace Tests
         }
 
         [Fact]
-        public void RepeatedEnumerationAddsNoDuplicates()
+        public void EnumerationAndHotPlugAddNoDuplicates()
         {
-            var before = PeripheralDeviceSession.GetInstance().DeviceList.ToList();
-            ServiceFixture.Send(new CommandEnumerateDevices(PeripheralDeviceSession.GetInstance().ProcessDeviceIDList));
-            Assert.Equal(before, PeripheralDeviceSession.GetInstance().DeviceList);
+            var session = PeripheralDeviceSession.GetInstance();
+            var list = session.DeviceList;
+            var before = list.ToList();
+            var enumeration = ServiceFixture.Send(new CommandEnumerateDevices(session.ProcessDeviceIDList));
+            Assert.Equal(before, list);
+
+            // A hot-plug event for READER-2, as the service sends it.
+            var plug = new CommandReceiveDevicesHotPlugEvent();
+            ZSDKClientSession.GetInstance().Send(plug);
+            ServiceFixture.Send(new CommandEnumerateDevices());
+            int connected = Count(_service.Connected, "READER-2 5300A11002");
+            _service.Service.StandardInput.WriteLine("unplug READER-2");
+            _service.Service.StandardInput.WriteLine("plug READER-2");
+            ServiceFixture.WaitFor(() => plug.CurrentResponse != null && plug.CurrentResponsePayload.IsConnected && Count(_service.Connected, "READER-2 5300A11002") > connected);
+
+            // While another handler has READER-2 out of the list under its lock and puts it back,
+            // each handler waits for the lock before it looks for the reader.
+            var reader = list.First(d => d.ID == "READER-2");
+            foreach (var handler in new Action[] { () => session.ProcessDeviceIDList(enumeration, EventArgs.Empty), () => session.ProcessDeviceHotPlugEvent(plug, EventArgs.Empty) })
+            {
+                Task run;
+                lock (list)
+                {
+                    list.Remove(reader);
+                    run = Task.Run(handler);
+                    Thread.Sleep(300);
+                    list.Add(reader);
+                }
+                run.Wait();
+                Assert.Same(reader, Assert.Single(list, d => d.ID == "READER-2"));
+            }
         }
 
         [Fact]
@@ -178,7 +211,10 @@ namespace Tests
         {
             var reader = _service.Reader("READER-2");
             var command = reader.SendCommand<CommandActivateTransaction>(new object[] { new ActivateTransactionRequestData(30, new byte[0]) }, null, null, true, 1);
+            var cpu = Process.GetCurrentProcess().TotalProcessorTime;
             VeltaZo.WaitForResponse(command);
+            // Waiting out the one-second timeout leaves the processor free.
+            Assert.True(Process.GetCurrentProcess().TotalProcessorTime - cpu < TimeSpan.FromSeconds(0.5));
             Assert.True(command.IsTimeout);
             Assert.Null(command.CurrentResponse);
             Assert.Equal(RETURN_CODE.RETURN_CODE_DO_SUCCESS, IDTech_device_zmq.SharedController.device_cancelTransaction(reader));

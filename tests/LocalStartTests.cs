@@ -4,13 +4,14 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>
     /// The example program with ZmqServerPath naming the stand-in program, which the controller
-    /// starts itself, here over a websocket.
+    /// starts itself, and again after it went away, here over a websocket.
     /// </summary>
     public class LocalStartTests
     {
@@ -59,6 +60,21 @@ namespace Tests
                 Assert.Equal("trace: Call(method=config_getSerialNumber, words=READER-1) called by Program.Run()", Next());
                 Assert.Equal("RETURN_CODE_DO_SUCCESS", Next());
                 Assert.Equal("sNumber = 5300A11001", Next());
+
+                // The service goes away: the controller starts it again and reconnects.
+                foreach (var process in Process.GetProcessesByName("TerminalService"))
+                    process.Kill();
+                var reconnected = Task.Run(() =>
+                {
+                    string next;
+                    while ((next = Next()) != null && next != "connected: READER-2 5300A11002")
+                    {
+                    }
+                    return next;
+                });
+                Assert.True(reconnected.Wait(30000));
+                Assert.NotNull(reconnected.Result);
+                Assert.Single(Process.GetProcessesByName("TerminalService"));
 
                 example.StandardInput.WriteLine("quit");
                 Assert.True(example.WaitForExit(10000));

@@ -83,24 +83,27 @@ namespace TorvoVio
 				return;
 
 			List<PeripheralDevice> newDevices = new List<PeripheralDevice>();
-			foreach (var device in Devices)
+			lock (Devices)
 			{
-				lock (Profile.connectionDict)
+				foreach (var device in Devices)
 				{
-					if (Profile.connectionDict.Where(x => x.ident.Equals(device.ID)).Count() == 0 && device.Connected)
+					lock (Profile.connectionDict)
 					{
-						IDTechComm iComm = new IDTechComm(device.ID, IDT_DEVICE_Types.IDT_DEVICE_zmq, DEVICE_INTERFACE_Types.DEVICE_INTERFACE_USB, DEVICE_PROTOCOL_Types.DEVICE_PROTOCOL_GRASSHOPPER, 0, device);
+						if (Profile.connectionDict.Where(x => x.ident.Equals(device.ID)).Count() == 0 && device.Connected)
+						{
+							IDTechComm iComm = new IDTechComm(device.ID, IDT_DEVICE_Types.IDT_DEVICE_zmq, DEVICE_INTERFACE_Types.DEVICE_INTERFACE_USB, DEVICE_PROTOCOL_Types.DEVICE_PROTOCOL_GRASSHOPPER, 0, device);
 
-						Profile.connectionDict.Add(iComm);
-						newDevices.Add(device);
+							Profile.connectionDict.Add(iComm);
+							newDevices.Add(device);
+						}
+						else if (Profile.connectionDict.Where(x => x.ident.Equals(device.ID)).Count() == 1 && device.Connected)
+						{
+							//Set this above incase we get any data before our connected event is raised
+							IDTechComm comm = Profile.getComm(device.ID);
+							if (comm != null)
+								comm.zmqDevice = device;
+						};
 					}
-					else if (Profile.connectionDict.Where(x => x.ident.Equals(device.ID)).Count() == 1 && device.Connected)
-					{
-						//Set this above incase we get any data before our connected event is raised
-						IDTechComm comm = Profile.getComm(device.ID);
-						if (comm != null)
-							comm.zmqDevice = device;
-					};
 				}
 			}
 
@@ -284,8 +287,8 @@ namespace TorvoVio
 		}
 
         /// <summary>
-        /// Busy-spins at full CPU until TaskFinished. A timeout only logs, once per spin, and does
-        /// not end the loop.
+        /// Polls every 10 ms until TaskFinished, or until the command times out, which is logged
+        /// once.
         /// </summary>
         public static void WaitForResponse(ClientCommand command)
         {
@@ -296,7 +299,9 @@ namespace TorvoVio
 				if (command.IsTimeout)
 				{
 					log.Error(string.Format("Timeout in ${0}", command.GetType()));
+					break;
 				}
+				System.Threading.Thread.Sleep(10);
 			}
 		}
 
@@ -369,9 +374,10 @@ namespace TorvoVio
 
             else
             {
-                // killZMQ sets formClosing, so later availability losses no longer trigger a
-                // reconnect.
+                // killZMQ sets formClosing; it is cleared again, so later availability losses
+                // still trigger a restart.
                 killZMQ();
+                formClosing = false;
 				if (config.UseWebsockets)
 				{
 					_serverProcess = Process.Start(zsdkServerPath, "--ws");
@@ -384,7 +390,9 @@ namespace TorvoVio
 
             //Set Up the Session to Receive Pre Polling Action
 			ZSDKClientSession session = ZSDKClientSession.GetInstance(new ZSDKClientProcessor());
-			// Hooks pre-polling before ConnectServer so no early event is missed.
+			// Hooks pre-polling before ConnectServer so no early event is missed; unhooked first,
+			// so a reconnect adds no second handler.
+			session.PrePolling -= PeripheralDeviceSession.GetInstance().PrePollingAction;
 			session.PrePolling += PeripheralDeviceSession.GetInstance().PrePollingAction;
 
 			//Command List to be Executed after Connecting to the Server
@@ -484,7 +492,11 @@ namespace TorvoVio
 			}
 			else
 			{
-				PeripheralDevice currentDevice = collection.FirstOrDefault(s => s.ID == senderObject.CurrentResponsePayload.DeviceId);
+				PeripheralDevice currentDevice;
+				lock (collection)
+				{
+					currentDevice = collection.FirstOrDefault(s => s.ID == senderObject.CurrentResponsePayload.DeviceId);
+				}
 
 				if (currentDevice != null)
 				{

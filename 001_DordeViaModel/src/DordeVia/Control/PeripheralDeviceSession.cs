@@ -3,8 +3,8 @@
  * methods. ProcessDeviceIDList adds every enumerated ID not yet listed. ProcessDeviceHotPlugEvent
  * adds a device on connect and removes it on disconnect, then warns about IDs that differ between
  * the list and the payload's current device list. Each handler casts its sender to one specific
- * command type, so each must be attached only to that command's event. Only the Add and Remove
- * calls run inside the lock on the list; the existence checks before them do not.
+ * command type, so each must be attached only to that command's event. The existence checks run
+ * inside the lock on the list, together with the Add and Remove calls that follow them.
  */
 using MilaRexZSDKLibrary.Control;
 using DordeVia.Model;
@@ -32,7 +32,10 @@ namespace DordeVia.Control
         {
             // If no device matches, First throws InvalidOperationException rather than returning
             // null.
-            return DeviceList.First(s => s.ID == deviceID);
+            lock (DeviceList)
+            {
+                return DeviceList.First(s => s.ID == deviceID);
+            }
         }
 
         /// <summary>
@@ -65,15 +68,15 @@ namespace DordeVia.Control
             // listed devices missing from the payload are left in place.
             foreach (var id in senderObject.CurrentResponsePayload.Devices)
             {
-                if (!DeviceList.Any(s => s.ID == id))
+                lock (DeviceList)
                 {
-                    _logger.Info("Device Session: create new device " + id);
-                    var device = new PeripheralDevice(id, senderObject.GetHandleConnector());
-                    // Set before Add, so anything notified of the collection change already sees
-                    // the device as connected.
-                    device.Connected = true;
-                    lock (DeviceList)
+                    if (!DeviceList.Any(s => s.ID == id))
                     {
+                        _logger.Info("Device Session: create new device " + id);
+                        var device = new PeripheralDevice(id, senderObject.GetHandleConnector());
+                        // Set before Add, so anything notified of the collection change already sees
+                        // the device as connected.
+                        device.Connected = true;
                         DeviceList.Add(device);
                     }
                 }
@@ -95,60 +98,56 @@ namespace DordeVia.Control
                 return;
             }
 
-            // A connect for an ID that is already listed only logs a warning and leaves the
-            // existing device untouched.
-            if (senderObject.CurrentResponsePayload.IsConnected && DeviceList.Any(s => s.ID == senderObject.CurrentResponsePayload.DeviceId))
+            lock (DeviceList)
             {
-                _logger.Warn("Device Session: Received duplicate device: " + senderObject.CurrentResponsePayload.DeviceId);
-            }
-            else
-            {
-                if (senderObject.CurrentResponsePayload.IsConnected)
+                // A connect for an ID that is already listed only logs a warning and leaves the
+                // existing device untouched.
+                if (senderObject.CurrentResponsePayload.IsConnected && DeviceList.Any(s => s.ID == senderObject.CurrentResponsePayload.DeviceId))
                 {
-                    _logger.Info("Device Session: create new device " + senderObject.CurrentResponsePayload.DeviceId);
-                    var device = new PeripheralDevice(senderObject.CurrentResponsePayload.DeviceId, senderObject.GetHandleConnector());
-                    device.Connected = true;
-                    lock (DeviceList)
-                    {
-                        DeviceList.Add(device);
-                    }
+                    _logger.Warn("Device Session: Received duplicate device: " + senderObject.CurrentResponsePayload.DeviceId);
                 }
                 else
                 {
-                    // A disconnect for an unknown ID finds nothing and is ignored without a log
-                    // entry.
-                    var device = DeviceList.FirstOrDefault(s => s.ID == senderObject.CurrentResponsePayload.DeviceId);
-
-                    if (device != null)
+                    if (senderObject.CurrentResponsePayload.IsConnected)
                     {
-                        _logger.Info("Device Session: remove disconnect device " + senderObject.CurrentResponsePayload.DeviceId);
-                        // Cleared before removal, so code still holding this object sees it as
-                        // disconnected.
-                        device.Connected = false;
-                        lock (DeviceList)
+                        _logger.Info("Device Session: create new device " + senderObject.CurrentResponsePayload.DeviceId);
+                        var device = new PeripheralDevice(senderObject.CurrentResponsePayload.DeviceId, senderObject.GetHandleConnector());
+                        device.Connected = true;
+                        DeviceList.Add(device);
+                    }
+                    else
+                    {
+                        // A disconnect for an unknown ID finds nothing and is ignored without a log
+                        // entry.
+                        var device = DeviceList.FirstOrDefault(s => s.ID == senderObject.CurrentResponsePayload.DeviceId);
+
+                        if (device != null)
                         {
+                            _logger.Info("Device Session: remove disconnect device " + senderObject.CurrentResponsePayload.DeviceId);
+                            // Cleared before removal, so code still holding this object sees it as
+                            // disconnected.
+                            device.Connected = false;
                             DeviceList.Remove(device);
                         }
                     }
                 }
+
+                // Taken after this event's add or remove, so the comparison reflects it.
+                var peripheralDeviceSessionList = DeviceList.Select(s => s.ID).ToList();
+
+                // Except is a distinct set difference. With listed IDs A and B and a payload list of B
+                // and C, A is reported here and C in the next loop, and a duplicated ID is reported
+                // once.
+                foreach (var deviceID in peripheralDeviceSessionList.Except(senderObject.CurrentResponsePayload.CurrentDeviceList))
+                {
+                    _logger.Warn("Device Session: " + deviceID + " is not exist in ZSDKServer");
+                }
+
+                foreach (var deviceID in senderObject.CurrentResponsePayload.CurrentDeviceList.Except(peripheralDeviceSessionList))
+                {
+                    _logger.Warn("Device Session: " + deviceID + " is not exist in Peripheral Session");
+                }
             }
-
-            // Taken after this event's add or remove, so the comparison reflects it.
-            var peripheralDeviceSessionList = DeviceList.Select(s => s.ID).ToList();
-
-            // Except is a distinct set difference. With listed IDs A and B and a payload list of B
-            // and C, A is reported here and C in the next loop, and a duplicated ID is reported
-            // once.
-            foreach (var deviceID in peripheralDeviceSessionList.Except(senderObject.CurrentResponsePayload.CurrentDeviceList))
-            {
-                _logger.Warn("Device Session: " + deviceID + " is not exist in ZSDKServer");
-            }
-
-            foreach (var deviceID in senderObject.CurrentResponsePayload.CurrentDeviceList.Except(peripheralDeviceSessionList))
-            {
-                _logger.Warn("Device Session: " + deviceID + " is not exist in Peripheral Session");
-            }
-
         }
 
         /// <summary>
