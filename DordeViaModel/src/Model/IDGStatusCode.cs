@@ -1,6 +1,0 @@
-using MilaRexZSDKLibrary.Control;
-using DordeVia.Model.Client;
-
-namespace DordeVia.Model
-{
-}
