@@ -168,7 +168,6 @@ namespace TorvoVio
                 }
             }
 
-            char[] seps = { '.' };
             // When DFEF37 is even or otherwise not one of 01, 03, 05, 07, a fallback flag of 01 is
             // cleared to 00 while the last four characters are kept.
             if (tagsDict.TryGetValue("DFEF37", out val) && !(val.Equals("01") || val.Equals("03") || val.Equals("05") || val.Equals("07")))
@@ -183,7 +182,7 @@ namespace TorvoVio
             {
                 // Builds a 12-digit string with the fraction cut or zero-padded to exponent
                 // digits. Example: 12.5 with exponent 2 gives "000000001250".
-                String[] partsAmount = Common.Split(amount.ToString(CultureInfo.InvariantCulture), seps[0]);
+                String[] partsAmount = Common.Split(amount.ToString(CultureInfo.InvariantCulture), '.');
                 char[] decimalPlaces = { };
                 if (partsAmount.Length == 2)
                 {
@@ -245,7 +244,7 @@ namespace TorvoVio
             if (!tagsDict.TryGetValue("9F03", out val))
             {
                 // Same 12-digit layout as 9F02, applied to the other amount.
-                String[] partsAmountOther = Common.Split(amtOther.ToString(CultureInfo.InvariantCulture), seps[0]);
+                String[] partsAmountOther = Common.Split(amtOther.ToString(CultureInfo.InvariantCulture), '.');
 
                 char[] decimalPlaces = { };
                 if (partsAmountOther.Length == 2)
@@ -536,8 +535,7 @@ namespace TorvoVio
             }
 
             PeripheralDevice d = (PeripheralDevice)zmq;
-            // The byte to uint to int casts keep command values at 0..255.
-            CommandMiscSendDataCommandNEO cmd = d.MiscSendDataCommand((int)(UInt32)command, (int)(UInt32)subCommand, list, null, null, timeout);
+            CommandMiscSendDataCommandNEO cmd = d.MiscSendDataCommand(command, subCommand, list, null, null, timeout);
             VeltaZo.WaitForResponse(cmd);
 
             if (cmd == null || cmd.CurrentResponse == null)
@@ -551,8 +549,6 @@ namespace TorvoVio
             else
             {
                 var rpd = (CommandMiscSendDataCommandNEO.MiscSendDataCommandNeoResponseData)cmd.CurrentResponse.Payload;
-
-                RETURN_CODE rc = RETURN_CODE.RETURN_CODE_DO_SUCCESS;
 
                 if (rpd != null && rpd.ResponseFrames != null)
                 {
@@ -574,7 +570,7 @@ namespace TorvoVio
                     Array.Copy(rdata, response, index);
                 }
 
-                return rc;
+                return RETURN_CODE.RETURN_CODE_DO_SUCCESS;
             }
         }
 

@@ -44,10 +44,6 @@ namespace DordeVia.Model.Client.DeviceInfo
             // A null reply gives a null result without building a data object.
             if (response != null)
             {
-                var typeData = response.GetType();
-
-                var typeDataStr = typeData.ToString();
-
                 // The reply goes straight to ServerResponseDataSelfCheckTime; as yields null for
                 // anything that is not a JObject, so a non-object reply reaches that constructor
                 // as null.

@@ -46,10 +46,6 @@ namespace DordeVia.Model.Client.DeviceInfo
             // A null reply leaves the result null and skips decoding.
             if (response != null)
             {
-                var typeData = response.GetType();
-
-                var typeDataStr = typeData.ToString();
-
                 // as yields null unless the reply is a JObject, so any other shape reaches the
                 // ServerResponseDataDeviceVIDPID constructor as null.
                 responseData = new ServerResponseDataDeviceVIDPID(response as Newtonsoft.Json.Linq.JObject);

@@ -46,10 +46,6 @@ namespace DordeVia.Model.Client.DeviceInfo
             // Without a reply, the result stays null and nothing is constructed.
             if (response != null)
             {
-                var typeData = response.GetType();
-
-                var typeDataStr = typeData.ToString();
-
                 // Only a JObject reply survives the as cast; any other type reaches
                 // ServerResponseDataMacAddress as null.
                 responseData = new ServerResponseDataMacAddress(response as Newtonsoft.Json.Linq.JObject);

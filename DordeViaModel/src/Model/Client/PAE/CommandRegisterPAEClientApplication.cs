@@ -49,7 +49,7 @@ namespace DordeVia.Model.Client.PAE
             {
                 // The reply is first turned into a JObject so whatever shape the transport
                 // delivered can be mapped onto the envelope type.
-                CommandCallServiceFunctionResponseData responseDataObj = ((JObject)JObject.FromObject(response)).ToObject<CommandCallServiceFunctionResponseData>();
+                CommandCallServiceFunctionResponseData responseDataObj = JObject.FromObject(response).ToObject<CommandCallServiceFunctionResponseData>();
 
                 // With no envelope or an empty Payload string, nothing is deserialized and the
                 // result stays null.

@@ -54,7 +54,7 @@ namespace DordeVia.Model.Client.Transactions
 			{
 				// A null response yields null; otherwise the object is round-tripped through JSON
 				// into StartTransactionResponseData.
-				result = ((JObject)JObject.FromObject(response)).ToObject<StartTransactionResponseData>();
+				result = JObject.FromObject(response).ToObject<StartTransactionResponseData>();
 			}
 			return result;
 		}

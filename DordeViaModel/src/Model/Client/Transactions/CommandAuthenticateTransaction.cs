@@ -34,7 +34,7 @@ namespace DordeVia.Model.Client.Transactions
 			{
 				// The reply uses the same StartTransactionResponseData shape as activate; a null
 				// response gives a null result.
-				result = ((JObject)JObject.FromObject(response)).ToObject<StartTransactionResponseData>();
+				result = JObject.FromObject(response).ToObject<StartTransactionResponseData>();
 			}
 			return result;
 		}

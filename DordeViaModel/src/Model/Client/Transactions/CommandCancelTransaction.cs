@@ -26,7 +26,7 @@ namespace DordeVia.Model.Client.Transactions
 			// The flag is sent as the integer 1 or 0 rather than a JSON boolean.
 			if (resetTransaction)
 			{
-				_attachedContent.Add("Data", (int)1);
+				_attachedContent.Add("Data", 1);
 			}
 			else
 			{

@@ -41,7 +41,7 @@ namespace DordeVia.Model.Client.Transactions
 			{
 				// Completion replies are read as StartTransactionResponseData, the same shape as
 				// activate and authenticate; null input returns null.
-				result = ((JObject)JObject.FromObject(response)).ToObject<StartTransactionResponseData>();
+				result = JObject.FromObject(response).ToObject<StartTransactionResponseData>();
 			}
 			return result;
 		}
