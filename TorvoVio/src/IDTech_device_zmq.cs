@@ -316,11 +316,11 @@ namespace TorvoVio
         /// Every outcome is turned into a transaction-status event and fed through comm's parser,
         /// so callers get one path for timeout, failure and card data.
         /// </summary>
-        void startTransOnThread(PeripheralDevice testDevice, IDTechComm comm, byte timeout, byte[] tlv)
+        void startTransOnThread(PeripheralDevice zmqDevice, IDTechComm comm, byte timeout, byte[] tlv)
         {
             comm.emvEvent = true;
 
-            var cmd = testDevice.SendCommand<CommandActivateTransaction>(new object[] { new ActivateTransactionRequestData(timeout, tlv) }, null, null, true, timeout + 5);// 5s extension for the vivo timout to be effective
+            var cmd = zmqDevice.SendCommand<CommandActivateTransaction>(new object[] { new ActivateTransactionRequestData(timeout, tlv) }, null, null, true, timeout + 5);// 5s extension for the vivo timout to be effective
             VeltaZo.WaitForResponse(cmd);
 
             if (cmd == null || cmd.CurrentResponse == null)

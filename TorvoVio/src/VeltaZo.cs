@@ -244,7 +244,7 @@ namespace TorvoVio
         private static Process _paeProcess = null;
 
 		private static string zsdkServerPath = null;
-		private static bool formClosing = false;
+		private static bool closing = false;
 
         #endregion
 
@@ -308,11 +308,11 @@ namespace TorvoVio
 
 		/// <summary>
 		/// Called by the session when server availability changes. On loss it closes all devices,
-		/// waits a second, then restarts. Skipped once killZMQ has set formClosing.
+		/// waits a second, then restarts. Skipped once killZMQ has set closing.
 		/// </summary>
 		public void ZSDKServerAvailability(bool available)
         {
-			if (formClosing == true)
+			if (closing == true)
 				return;
 
             if (available == false)
@@ -374,10 +374,10 @@ namespace TorvoVio
 
             else
             {
-                // killZMQ sets formClosing; it is cleared again, so later availability losses
+                // killZMQ sets closing; it is cleared again, so later availability losses
                 // still trigger a restart.
                 killZMQ();
-                formClosing = false;
+                closing = false;
 				if (config.UseWebsockets)
 				{
 					_serverProcess = Process.Start(zsdkServerPath, "--ws");
@@ -421,7 +421,7 @@ namespace TorvoVio
         /// </summary>
         public static RETURN_CODE killZMQ()
 		{
-			formClosing = true;
+			closing = true;
 
 			if (zsdkServerPath == null) return RETURN_CODE.RETURN_CODE_DO_SUCCESS;
 

@@ -24,7 +24,7 @@ namespace DordeVia.Control
         /// </summary>
         private NLog.Logger _logger = ZSDKClientSession.GetInstance().GetLogger();
 
-        private static PeripheralDeviceSession _peripheralDeviceManager;
+        private static PeripheralDeviceSession _instance;
 
         private ObservableCollection<PeripheralDevice> _deviceList = new ObservableCollection<PeripheralDevice>();
 
@@ -46,11 +46,11 @@ namespace DordeVia.Control
 
         public static PeripheralDeviceSession GetInstance()
         {
-            if (_peripheralDeviceManager == null)
+            if (_instance == null)
             {
-                _peripheralDeviceManager = new PeripheralDeviceSession();
+                _instance = new PeripheralDeviceSession();
             }
-            return _peripheralDeviceManager;
+            return _instance;
         }
 
         private PeripheralDeviceSession() { }
