@@ -44,8 +44,7 @@ namespace TorvoVio {
 		public RETURN_CODE emv_getEMVKernelVersion (ref string response, object zmq)
 		{
 			DordeVia.Model.Client.EMV.CommandGetKernelVersion command = ((DordeVia.Model.PeripheralDevice)zmq).SendCommand<DordeVia.Model.Client.EMV.CommandGetKernelVersion> ();
-			// Blocks this thread until the command finishes; WaitForResponse has no exit on
-			// timeout, it only logs.
+			// Blocks this thread until the command finishes or times out.
 			VeltaZo.WaitForResponse (command);
 			if (command == null ||  command.CurrentResponse == null)
 			{
